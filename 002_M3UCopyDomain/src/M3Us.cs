@@ -831,13 +831,13 @@ namespace M3U_Copy.Domain
    }
    catch(System.OperationCanceledException e)
    {
-    log.Info(string.Format(Properties.Resources.ReadplaylistException,e));
+    log.Info(string.Format(Properties.Resources.ReadplaylistException,e,this.Conf.MP3UFilename,lineNumber));
    }
    catch(Exception e)
    {
-    log.Error(string.Format(Properties.Resources.ReadplaylistException,e));
+    log.Error(string.Format(Properties.Resources.ReadplaylistException,e,this.Conf.MP3UFilename,lineNumber));
     this.ReadPlaylistSynchronizationContext.Send((Object @object) => {
-     this.AddError("MP3UFilename",string.Format(Properties.Resources.ReadplaylistException,e.ToString()));
+     this.AddError("MP3UFilename",string.Format(Properties.Resources.ReadplaylistException,e.ToString(),this.Conf.MP3UFilename,lineNumber));
      OnPropertyChanged(new PropertyChangedEventArgs("Errors"));
     }, null);
     retval = false;
@@ -878,10 +878,10 @@ namespace M3U_Copy.Domain
    }
    catch(Exception e)
    {
-    log.Error(string.Format(Properties.Resources.SavePlaylistException,e.ToString()));
+    log.Error(string.Format(Properties.Resources.SavePlaylistException,e.ToString(),this.Conf.MP3UFilenameOut));
     this.CopySynchronizationContext.Send((Object @object) => {
      this.AddError("ErrorWhileCopying",e.ToString());
-     this.Conf.AddError("MP3UFilenameOut",string.Format(Properties.Resources.SavePlaylistException,e.ToString()));
+     this.Conf.AddError("MP3UFilenameOut",string.Format(Properties.Resources.SavePlaylistException,e.ToString(),this.Conf.MP3UFilenameOut));
      OnPropertyChanged(new PropertyChangedEventArgs("Errors"));
      OnPropertyChanged(new PropertyChangedEventArgs("Conf"));
     }, null);

@@ -17,6 +17,7 @@ namespace M3U_Copy.Domain
 	 */
 
 	[TestFixture]
+	[Platform("Win")]
 	public class M3Us_TranslateSourcePath2TargetPath
 	{
 		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

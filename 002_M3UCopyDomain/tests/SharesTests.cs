@@ -20,6 +20,7 @@ namespace M3U_Copy.Domain
 	 */
 
 	[TestFixture]
+	[Platform("Win")]
 	public class SharesTests 
 	{
 		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
