@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -108,6 +109,26 @@ namespace M3U_Copy.Domain
 
 			CollectionAssert.IsEmpty(m3us.Entries);
 			CollectionAssert.Contains(conf.GetErrors("MP3UFilename"), Properties.Resources.ExpectedEXTM3U);
+		}
+
+		[Test]
+		public void ReadErrorComesInGermanWithAGermanUICulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+			conf.IgnoreErrors = false;
+			Playlist(Encoding.UTF8, "#EXTINF:123,One");
+
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+			try
+			{
+				Read();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentUICulture = culture;
+			}
+
+			CollectionAssert.Contains(conf.GetErrors("MP3UFilename"), "#EXTM3U erwartet");
 		}
 
 		[TestCase(true, 2)]
