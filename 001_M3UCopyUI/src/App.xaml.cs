@@ -2,6 +2,7 @@ using log4net;
 using M3U_Copy.Domain;
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 
 namespace M3U_Copy.UI
@@ -11,6 +12,9 @@ namespace M3U_Copy.UI
     /// </summary>
     public partial class App : Application, IApp
     {
+        static readonly ILog log = LogManager.GetLogger
+          (MethodBase.GetCurrentMethod().DeclaringType);
+
         public static App Instance;
 
         public ResourceDictionary Resources_en;
@@ -27,6 +31,7 @@ namespace M3U_Copy.UI
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            log.Info("M3U-Copy is starting.");
             Resources_en = Resources.MergedDictionaries[0];
 
             // Get the language from settings.
