@@ -202,7 +202,6 @@ namespace M3U_Copy.Domain
    try
    {
     Status = "StatusCopying";
-    OnPropertyChanged(new PropertyChangedEventArgs("IsBusy"));
     this.SizeCopiedInBytes = 0;
     this.ClearErrors();
     // The playlist is re-read before copying so the entries reflect the current file and
@@ -246,12 +245,18 @@ namespace M3U_Copy.Domain
    M3U m3U = null;
    try
    {
+    // The task runs now, so IsBusy reads true when the UI is told.
+    this.CopySynchronizationContext.Send((Object @object) => {
+     OnPropertyChanged(new PropertyChangedEventArgs("IsBusy"));
+    }, null);
     // This blocks until the read started by CopyAsync is done. A null
     // ReadPlaylistCancellationTokenSource would throw here, before the try ends, and be reported
     // as a Copy error.
     ReadPlaylistWait(ReadPlaylistCancellationTokenSource.Token);
-    if(!Directory.Exists(this.Conf.TargetPath))
-    Directory.CreateDirectory(this.Conf.TargetPath);
+    // Relative targets are relative to the output playlist's folder, not to the working directory.
+    var m3ufileDirNameAbsolutePath = ConvertToAbsolutePath(OS.AssemblyDirectory,Path.GetDirectoryName(this.Conf.MP3UFilenameOut));
+    if(!Directory.Exists(ConvertToAbsolutePath(m3ufileDirNameAbsolutePath,this.Conf.TargetPath)))
+    Directory.CreateDirectory(ConvertToAbsolutePath(m3ufileDirNameAbsolutePath,this.Conf.TargetPath));
     if(ct.IsCancellationRequested)
     return false;
     if(this.Conf.OnlyRewritePlaylist==false)
@@ -301,16 +306,17 @@ namespace M3U_Copy.Domain
        }, null);
        // Any existing target is deleted first. CreateHardLink fails if the link name already
        // exists, and OpenWrite would otherwise leave trailing bytes from a longer old file.
-       if(!Directory.Exists(Path.GetDirectoryName(m3U.TargetPath)))
-       Directory.CreateDirectory(Path.GetDirectoryName(m3U.TargetPath));          
-       if(File.Exists(m3U.TargetPath))
-       File.Delete(m3U.TargetPath);
+       var targetPath = ConvertToAbsolutePath(m3ufileDirNameAbsolutePath,m3U.TargetPath);
+       if(!Directory.Exists(Path.GetDirectoryName(targetPath)))
+       Directory.CreateDirectory(Path.GetDirectoryName(targetPath));          
+       if(File.Exists(targetPath))
+       File.Delete(targetPath);
        if(m3U.Hardlinked==true)
        {          
         log.Info(String.Format(Properties.Resources.Hardlinking,m3U.Name));
         // On failure Hardlinked is set to null. The check below then falls through to a normal
         // byte copy of the same entry.
-        if(OS.CreateHardLink(m3U.TargetPath,m3U.MP3UFilename,IntPtr.Zero)==false)
+        if(OS.CreateHardLink(targetPath,m3U.MP3UFilename,IntPtr.Zero)==false)
         {
          string errorMessage = new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error()).Message;
          this.CopySynchronizationContext.Send((Object object_) => {
@@ -334,7 +340,7 @@ namespace M3U_Copy.Domain
        if(m3U.Hardlinked!=true)
        {
         using(var inputStream = File.OpenRead(m3U.MP3UFilename))
-        using(var outputStream = File.OpenWrite(m3U.TargetPath))
+        using(var outputStream = File.OpenWrite(targetPath))
         {
          var read=0;         
          var buffer = new byte[blocksize];
@@ -357,6 +363,8 @@ namespace M3U_Copy.Domain
            return false;
          }
          CopySynchronizationContext.Send((Object object_) => {
+          // A failed hard link no longer counts against an entry that is copied now.
+          m3U.RemoveError("Hardlinked");
           m3U.State = States.Copied;
          }, null);
         }
@@ -641,8 +649,14 @@ namespace M3U_Copy.Domain
       if(this.Conf.IgnoreErrors==false)
       return false;
      }
-     while((tmpString = stream.ReadLine())!=null && tmpString!=String.Empty)
+     while((tmpString = stream.ReadLine())!=null)
      {
+      // A blank line between entries is skipped.
+      if(tmpString==String.Empty)
+      {
+       lineNumber++;
+       continue;
+      }
       // ha csak egy entry man van akkor jelöljük ki
       if(this.Entries.Count==1)
       this.ReadPlaylistSynchronizationContext.Send((Object @object) => {
@@ -856,7 +870,8 @@ namespace M3U_Copy.Domain
    try
    {
     // save m3u
-    if(!Directory.Exists(Path.GetDirectoryName(this.Conf.MP3UFilenameOut)))
+    // A bare file name has no folder to create.
+    if(!String.IsNullOrEmpty(Path.GetDirectoryName(this.Conf.MP3UFilenameOut)) && !Directory.Exists(Path.GetDirectoryName(this.Conf.MP3UFilenameOut)))
     Directory.CreateDirectory(Path.GetDirectoryName(this.Conf.MP3UFilenameOut));
     using(var outputStream = this.Conf.MP3UFilenameOut.ToLower().EndsWith(".m3u8") ? 
   new StreamWriter(new FileStream(this.Conf.MP3UFilenameOut, FileMode.Create), Encoding.UTF8) :
@@ -1069,7 +1084,7 @@ namespace M3U_Copy.Domain
     m3u.TargetPlaylistName = targetPathAbsolutePath + Path.DirectorySeparatorChar + Path.GetFileName(filenameAbsolutePath);
     m3u.TargetPath = m3u.TargetPlaylistName;
    }
-   else if(String.IsNullOrEmpty(m3u.TargetPlaylistName) && !Conf.OnlyRewritePlaylist && Conf.RemoveDrives && m3u.MP3UFilename[1]==':' && m3u.MP3UFilename.Length>=3)
+   else if(String.IsNullOrEmpty(m3u.TargetPlaylistName) && !Conf.OnlyRewritePlaylist && Conf.RemoveDrives && m3u.MP3UFilename.Length>=3 && m3u.MP3UFilename[1]==':')
    {
     // Drive removal keeps the path under the drive. For example, target "D:\out" with
     // "C:\music\a.mp3" gives "D:\out\music\a.mp3".
@@ -1085,7 +1100,7 @@ namespace M3U_Copy.Domain
      m3u.TargetPlaylistName = m3u.MP3UFilename;
      m3u.TargetPath=null;
     }
-    else if(m3u.MP3UFilename[1]==':')
+    else if(m3u.MP3UFilename.Length>=2 && m3u.MP3UFilename[1]==':')
     {
      // The drive letter becomes a folder. For example, "C:\music\a.mp3" under "D:\out" gives
      // "D:\out\C\music\a.mp3".

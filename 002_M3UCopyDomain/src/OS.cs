@@ -85,8 +85,8 @@ namespace M3U_Copy.Domain
 				return false;
 			}
 
-			// Null format accepts any file system.
-			return format == null || driveInfo.DriveFormat == format;
+			// Null format accepts any file system; a drive that is not ready has none to read.
+			return format == null || (driveInfo.IsReady && driveInfo.DriveFormat == format);
 		}
 	
 		/// <summary>
@@ -201,6 +201,7 @@ namespace M3U_Copy.Domain
 				x.Name == toDrive &&
 				(x.DriveType == DriveType.Fixed ||
 				x.DriveType == DriveType.Removable ||
+				x.DriveType == DriveType.Network ||
 				x.DriveType == DriveType.Ram)
 			)).Any())
 			{

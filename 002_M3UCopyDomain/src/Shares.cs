@@ -25,8 +25,9 @@ namespace M3U_Copy.Domain
 			// (not admin$, ipc$, print$, etc)
 			string objPath = string.Format(@"\\{0}\root\cimv2", Environment.MachineName);
 			string qry = "select Name, Path, Type from win32_share";
-			ManagementObjectSearcher mos = new ManagementObjectSearcher(objPath, qry);
-			foreach (ManagementObject mo in mos.Get())
+			using (ManagementObjectSearcher mos = new ManagementObjectSearcher(objPath, qry))
+			using (ManagementObjectCollection moc = mos.Get())
+			foreach (ManagementObject mo in moc)
 			{
 				// Type 0 is a plain disk share and 0x80000000 an administrative disk share; all
 				// other types are ignored. A duplicate name would throw in Add.
@@ -38,6 +39,7 @@ namespace M3U_Copy.Domain
 				{
 					adminDiskShares.Add(mo["Name"].ToString(), mo["Path"].ToString());
 				}
+				mo.Dispose();
 			}
 		}
 	}

@@ -123,8 +123,9 @@ namespace M3U_Copy.Domain
 			}
 			
 			// Longest matching share path wins, so C:\Projects beats C:\ for C:\Projects\a\b.mp3,
-			// giving \\MACHINE\Projects\a\b.mp3.
-			var foundShare = shares.Where(share => fileDir.StartsWith(share.Value, StringComparison.CurrentCultureIgnoreCase)).OrderByDescending(share => share.Value.Length).FirstOrDefault();
+			// giving \\MACHINE\Projects\a\b.mp3. Only whole folders match, so C:\ProjectsOld is not in C:\Projects.
+			var foundShare = shares.Where(share => fileDir.StartsWith(share.Value, StringComparison.CurrentCultureIgnoreCase)
+				&& (fileDir.Length == share.Value.Length || share.Value.EndsWith(Path.DirectorySeparatorChar.ToString()) || fileDir[share.Value.Length] == Path.DirectorySeparatorChar)).OrderByDescending(share => share.Value.Length).FirstOrDefault();
 
 			// FirstOrDefault on an empty result yields a default pair with a null Key.
 			if (foundShare.Key == null)
@@ -234,9 +235,8 @@ namespace M3U_Copy.Domain
 			{
 				return false;
 			}
-			// Only a four-character path with '$' last counts as administrative, such as "\\C$";
 			// IsUNC and IsUNCAdmin are exact opposites for paths starting with "\\".
-			if (path.Length == 4 && path[3] == '$')
+			if (IsUNCAdmin(path))
 			{
 				return false;
 			}
@@ -249,7 +249,9 @@ namespace M3U_Copy.Domain
 			{
 				return false;
 			}
-			if (path.Length == 4 && path[3] == '$')
+			// The share after the host ends with '$', as in \\host\C$\a.mp3.
+			string[] parts = path.Substring(2).Split(Path.DirectorySeparatorChar);
+			if (parts.Length > 1 && parts[1].EndsWith("$"))
 			{
 				return true;
 			}

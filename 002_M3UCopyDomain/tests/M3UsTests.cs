@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -20,6 +22,16 @@ namespace M3U_Copy.Domain
 			public void SelectGridEntry(M3U entry) { }
 			public void ScrollGridIntoView(M3U m3U) { }
 			public M3U SelectedGridEntry() { return null; }
+		}
+
+		private class LocalShares : SharesBase
+		{
+			public string Music;
+			public override void Load()
+			{
+				diskShares = new Dictionary<string, string> { { "Music", Music } };
+				adminDiskShares = new Dictionary<string, string>();
+			}
 		}
 
 		private static readonly Encoding Windows1252 = Encoding.GetEncoding(1252);
@@ -100,6 +112,42 @@ namespace M3U_Copy.Domain
 		}
 
 		[Test]
+		public void BlankLinesBetweenEntriesAreSkipped()
+		{
+			Playlist(Encoding.UTF8, "#EXTM3U", "#EXTINF:1,One", Song("one.mp3", 10), "", "#EXTINF:2,Two", Song("two.mp3", 10));
+
+			Assert.IsTrue(Read());
+
+			Assert.AreEqual(new[] { "One", "Two" }, m3us.Entries.Select(e => e.Name).ToArray());
+		}
+
+		[Test]
+		public void UncPathsAreGivenOnlyInsideASharedFolder()
+		{
+			conf.UseUNCPaths = true;
+			m3us.Shares = new LocalShares { Music = Path.Combine(dir, "music") };
+			Directory.CreateDirectory(Path.Combine(dir, "music"));
+			Directory.CreateDirectory(Path.Combine(dir, "musicOld"));
+			Playlist(Encoding.UTF8, "#EXTM3U", "#EXTINF:1,One", Song(Path.Combine("music", "one.mp3"), 10), "#EXTINF:2,Two", Song(Path.Combine("musicOld", "two.mp3"), 10));
+
+			Assert.IsTrue(Read());
+
+			Assert.AreEqual(@"\\" + Environment.MachineName + Sep + "Music" + Sep + "one.mp3", m3us.Entries[0].TargetPlaylistName);
+			Assert.AreEqual("." + Sep + "two.mp3", m3us.Entries[1].TargetPlaylistName);
+		}
+
+		[Test]
+		public void AdministrativeSharePathsAreToldFromOtherShares()
+		{
+			string host = @"\\" + Environment.MachineName + Sep;
+
+			Assert.IsTrue(m3us.Shares.IsUNCAdmin(host + "C$" + Sep + "one.mp3"));
+			Assert.IsFalse(m3us.Shares.IsUNC(host + "C$" + Sep + "one.mp3"));
+			Assert.IsFalse(m3us.Shares.IsUNCAdmin(host + "Music" + Sep + "one.mp3"));
+			Assert.IsTrue(m3us.Shares.IsUNC(host + "Music" + Sep + "one.mp3"));
+		}
+
+		[Test]
 		public void MissingHeaderStopsTheRead()
 		{
 			conf.IgnoreErrors = false;
@@ -168,15 +216,40 @@ namespace M3U_Copy.Domain
 		public void CopyCopiesFilesAndWritesThePlaylist()
 		{
 			TwoSongs();
+			var busy = new List<bool>();
+			m3us.PropertyChanged += (sender, e) => { if (e.PropertyName == "IsBusy") busy.Add(m3us.IsBusy); };
 
 			Assert.IsTrue(Copy());
 
+			Assert.IsTrue(busy[0]);
 			CollectionAssert.AreEqual(File.ReadAllBytes(Path.Combine(dir, "two.mp3")), File.ReadAllBytes(Path.Combine(target, "two.mp3")));
 			CollectionAssert.AreEqual(File.ReadAllBytes(Path.Combine(dir, "one.mp3")), File.ReadAllBytes(Path.Combine(target, "one.mp3")));
 			Assert.IsTrue(m3us.Entries.All(e => e.State == States.Copied && e.SizeCopiedInBytes == e.SizeInBytes));
 			Assert.AreEqual(m3us.SizeInBytes, m3us.SizeCopiedInBytes);
 			Assert.AreEqual(new[] { "#EXTM3U", "#EXTINF:123,Artist - One", "." + Sep + "one.mp3", "#EXTINF:45,Two", "." + Sep + "two.mp3" },
 				File.ReadAllLines(conf.MP3UFilenameOut));
+		}
+
+		[Test]
+		public void OutputPlaylistWithoutAFolderIsWrittenToTheWorkingFolder()
+		{
+			string workingFolder = Environment.CurrentDirectory;
+			conf.MP3UFilenameOut = "list_Copy.m3u8";
+			conf.RelativePaths = false;
+			TwoSongs();
+
+			Environment.CurrentDirectory = dir;
+			try
+			{
+				Assert.IsTrue(Copy());
+			}
+			finally
+			{
+				Environment.CurrentDirectory = workingFolder;
+			}
+
+			Assert.AreEqual(new[] { "#EXTM3U", "#EXTINF:123,Artist - One", Path.Combine(target, "one.mp3"), "#EXTINF:45,Two", Path.Combine(target, "two.mp3") },
+				File.ReadAllLines(Path.Combine(dir, "list_Copy.m3u8")));
 		}
 
 		[Test]
