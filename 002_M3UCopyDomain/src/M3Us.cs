@@ -255,8 +255,9 @@ namespace M3U_Copy.Domain
     ReadPlaylistWait(ReadPlaylistCancellationTokenSource.Token);
     // Relative targets are relative to the output playlist's folder, not to the working directory.
     var m3ufileDirNameAbsolutePath = ConvertToAbsolutePath(OS.AssemblyDirectory,Path.GetDirectoryName(this.Conf.MP3UFilenameOut));
-    if(!Directory.Exists(ConvertToAbsolutePath(m3ufileDirNameAbsolutePath,this.Conf.TargetPath)))
-    Directory.CreateDirectory(ConvertToAbsolutePath(m3ufileDirNameAbsolutePath,this.Conf.TargetPath));
+    var targetPathAbsolutePath = ConvertToAbsolutePath(m3ufileDirNameAbsolutePath,this.Conf.TargetPath);
+    if(!Directory.Exists(targetPathAbsolutePath))
+    Directory.CreateDirectory(targetPathAbsolutePath);
     if(ct.IsCancellationRequested)
     return false;
     if(this.Conf.OnlyRewritePlaylist==false)
