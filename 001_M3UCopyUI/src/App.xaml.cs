@@ -69,10 +69,10 @@ namespace M3U_Copy.UI
                 {
                     // Resources.de.xaml is expected beside the assembly; the absolute path becomes
                     // a file Uri.
-                    string dict_de_parth = OS.AssemblyDirectory + @"\Resources.de.xaml";
+                    string dict_de_path = OS.AssemblyDirectory + @"\Resources.de.xaml";
 
                     Resources_de = new ResourceDictionary();
-                    Resources_de.Source = new Uri(dict_de_parth);
+                    Resources_de.Source = new Uri(dict_de_path);
                 }
 
                 Resources.MergedDictionaries.Add(Resources_de);

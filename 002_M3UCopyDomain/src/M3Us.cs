@@ -1059,20 +1059,20 @@ namespace M3U_Copy.Domain
    }
    if(String.IsNullOrEmpty(m3u.TargetPlaylistName) && Conf.UseUNCPaths)
    {
-    var test = this.Shares.PathToUnc(m3u.MP3UFilename);
-    if(!String.IsNullOrEmpty(test))
+    var uncPath = this.Shares.PathToUnc(m3u.MP3UFilename);
+    if(!String.IsNullOrEmpty(uncPath))
    {
      m3u.TargetPath=null;
-     m3u.TargetPlaylistName = test;
+     m3u.TargetPlaylistName = uncPath;
     }
    }
    if(String.IsNullOrEmpty(m3u.TargetPlaylistName) && Conf.UseAdministrativeShares)
    {
-    var test = this.Shares.PathToUncAdmin(m3u.MP3UFilename);
+    var uncAdminPath = this.Shares.PathToUncAdmin(m3u.MP3UFilename);
     if(Conf.UseAdministrativeShares)
     {
      m3u.TargetPath=null;
-     m3u.TargetPlaylistName = test;
+     m3u.TargetPlaylistName = uncAdminPath;
     }
    }
    // megprobaljuk abszolutra atkonvertalni a path-okat hogy ne problemazzanak

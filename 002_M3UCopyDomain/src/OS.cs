@@ -94,11 +94,11 @@ namespace M3U_Copy.Domain
 		/// /// </summary>
 		public static bool OSSupported()
 		{
-			Version test = new Version(6, 0);
+			Version vista = new Version(6, 0);
 			log.Info(Environment.GetCommandLineArgs()[0]);
 
 			// Version 6.0 is Windows Vista.
-			if (Environment.OSVersion.Platform != PlatformID.Win32NT || Environment.OSVersion.Version < test)
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT || Environment.OSVersion.Version < vista)
 			{
 				log.Error("OS not supported");
 				return false;
