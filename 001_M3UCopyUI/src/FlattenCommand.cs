@@ -73,8 +73,6 @@ namespace M3U_Copy.UI
 
         public bool CanExecute(object sender)
         {
-            // CanExecute reads the busy state through the application's ViewModel, while the
-            // sibling commands read M3Us.Instance.
             if (((IApp)App.Current).ViewModel.IsBusy)
             {
                 return false;

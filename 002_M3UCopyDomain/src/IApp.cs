@@ -1,11 +1,11 @@
 namespace M3U_Copy.Domain
 {
+    /// <summary>
+    /// Application contract shared by the domain; settings are read and written by key, with
+    /// separate accessors for string, bool and nullable bool values.
+    /// </summary>
     public interface IApp
     {
-        /// <summary>
-        /// Application contract shared by the domain; settings are read and written by key, with
-        /// separate accessors for string, bool and nullable bool values.
-        /// </summary>
         void SwitchLanguage(string culture);
         void SaveSettings();
         string GetStringSetting(string key);

@@ -9,8 +9,8 @@ namespace M3U_Copy.Domain
     public interface IConfiguration : INotifyDataErrorInfo, INotifyDataErrorInfoAdd, INotifyPropertyChanged
     {
         /// <summary>
-        /// Returns whether the current settings passed validation; failures are expected to be
-        /// recorded as errors against the named property.
+        /// Rechecks the current settings; failures are expected to be recorded as errors against
+        /// the named property. Configuration returns true when errors exist.
         /// </summary>
         bool Validate();
         bool Flatten { get; set; }
